@@ -84,6 +84,13 @@ namespace V8_Customizer
             maskedTextBox2.Clear();
         }
 
+        // Store the port picked by the user as the preferred one
+        void portCombo_SelectionChangeCommitted(object sender, EventArgs e)
+        {
+            Properties.Settings.Default.Serial = ((PortInfo)portCombo.SelectedItem).caption;
+            Properties.Settings.Default.Save();
+        }
+
         // Send text to reader memory
         void write_Click(object sender, EventArgs e)
         {
@@ -302,6 +309,7 @@ namespace V8_Customizer
             this.portCombo.Size = new System.Drawing.Size(143, 24);
             this.portCombo.TabIndex = 9;
             this.portCombo.TabStop = false;
+            this.portCombo.SelectionChangeCommitted += new System.EventHandler(this.portCombo_SelectionChangeCommitted);
             // 
             // configurationBox
             // 
