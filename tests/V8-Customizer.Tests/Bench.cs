@@ -82,6 +82,7 @@ namespace V8_Customizer.Tests
         [DllImport("libc")] static extern IntPtr write(int fd, byte[] buffer, IntPtr count);
         [DllImport("libc")] static extern int close(int fd);
 
+        private readonly string port;
         private readonly int master, slave;
         private readonly Queue<byte[]> answers;
         private readonly List<byte> received = new List<byte>();
@@ -90,6 +91,7 @@ namespace V8_Customizer.Tests
 
         public FarEnd(string port, params byte[][] answers)
         {
+            this.port = port;
             this.answers = new Queue<byte[]>(answers);
             openpty(out master, out slave, IntPtr.Zero, IntPtr.Zero, IntPtr.Zero);
             symlink(Marshal.PtrToStringAnsi(ttyname(slave)), port);
@@ -130,6 +132,7 @@ namespace V8_Customizer.Tests
             thread.Join();
             close(master);
             close(slave);
+            File.Delete(port);
         }
     }
 }

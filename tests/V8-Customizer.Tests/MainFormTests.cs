@@ -120,7 +120,6 @@ namespace V8_Customizer.Tests
                 {
                     Assert.Equal(new[] { "No reader found" }, Bench.Click(form, "write_button"));
                 }
-                System.IO.File.Delete("COM3");
                 using (new FarEnd("COM3", READER, new byte[] { 0x81 }))
                 {
                     Assert.Equal(new[] { "No transponder found" }, Bench.Click(form, "write_button"));
