@@ -47,8 +47,8 @@ namespace V8_Customizer
             int n = -1;
             for (int i = 0; i < portCombo.Items.Count; i++)
             {
-                PortInfo basket = (PortInfo)portCombo.Items[i];
-                if (basket.caption == preferred_port)
+                PortInfo port = (PortInfo)portCombo.Items[i];
+                if (port.caption == preferred_port)
                 {
                     n = i;
                     break;
