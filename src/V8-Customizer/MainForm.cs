@@ -533,7 +533,7 @@ namespace V8_Customizer
             String[] names = new String[Languages.Count];
             for (int c = 0; c < Languages.Count; c++)
             {
-                names[c] = Languages[c][0];
+                names[c] = Languages[c][NAME];
             }
             return names;
         }
