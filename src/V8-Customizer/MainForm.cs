@@ -228,7 +228,7 @@ namespace V8_Customizer
             }
             catch (Exception ex)
             {
-            } ;
+            }
 
             reader.close();
             return ret;

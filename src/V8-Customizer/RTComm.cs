@@ -202,5 +202,4 @@ namespace V8_Customizer
             }
         }
     }
-    ;
 }
