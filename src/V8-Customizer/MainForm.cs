@@ -64,7 +64,7 @@ namespace V8_Customizer
             }
         }
 
-        // Fill the combobox with the available (and supported) colm ports.
+        // Fill the combobox with the available (and supported) COM ports.
         private void updateCombo()
         {
             PortInfo[] ports = RTComm.getPorts();
