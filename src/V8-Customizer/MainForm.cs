@@ -301,7 +301,6 @@ namespace V8_Customizer
             // 
             // portCombo
             // 
-            this.portCombo.DisplayMember = "Yes";
             this.portCombo.Font = new System.Drawing.Font("Microsoft Sans Serif", 9.75F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
             this.portCombo.FormattingEnabled = true;
             this.portCombo.Location = new System.Drawing.Point(6, 21);
