@@ -1,6 +1,7 @@
 # make test: builds and runs the tests; make run: starts the program on a stand-in reader (see README.md)
 PTYFIX = $(CURDIR)/stubs/ptyfix.so
 EXE = $(CURDIR)/src/V8-Customizer/bin/Debug/net48/V8-Customizer.exe
+export ALSA_CONFIG_PATH = $(CURDIR)/stubs/asound.conf
 
 $(PTYFIX): stubs/ptyfix.c
 	gcc -shared -fPIC -O2 -o $@ $< -ldl
